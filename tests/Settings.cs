@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using CRMPluginUtils;
+using Microsoft.Win32;
 
 namespace Tests
 {
@@ -15,6 +16,17 @@ namespace Tests
         {
             File.Delete(Path.Combine(Folder, "3CXCRMUser.ini"));
             return new ConfigurationManager("3CXCRMUser.ini");
+        }
+
+        /// <summary>
+        /// Writes the phone client's install key, as its installer would, with the strings file's
+        /// folder as its Path.
+        /// </summary>
+        public static void InstallPhone()
+        {
+            RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32)
+                .CreateSubKey(@"SOFTWARE\BRIVOLIA\BRIVOLIAPhone for Windows")
+                .SetValue("Path", AppDomain.CurrentDomain.BaseDirectory);
         }
 
         public static string ReadLog(string fileName)

@@ -3,8 +3,6 @@ using System;
 using CRMPluginUtils;
 using Act.UI;
 using Act.Shared.Collections;
-using Act.Framework.Core;
-using Act.Framework.Collections;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using System.ServiceModel;

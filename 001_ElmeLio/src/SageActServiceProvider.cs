@@ -2,15 +2,10 @@ using System;
 using System.ServiceModel;
 using CRMPluginUtils;
 using Act.UI;
-using Act.Framework.App;
-using Act.Shared;
 using Act.Framework.Contacts;
 using Act.Shared.Collections;
 using System.Windows.Forms;
 using Act.Framework.Companies;
-using Act.Framework.Documents;
-using Act.Framework.Notes;
-using Act.Framework.Calendar;
 
 namespace ElmeLio
 {

@@ -5,6 +5,7 @@
 using System.Collections.Generic;
 using System.Reflection;
 using System.Runtime.Remoting.Messaging;
+using System.Runtime.Serialization;
 using System.Runtime.Remoting.Proxies;
 
 namespace System.ServiceModel
@@ -46,14 +47,21 @@ namespace System.ServiceModel
         public Uri Uri { get; private set; }
     }
 
+    // Exceptions are serialized on their way back through a channel.
+    [Serializable]
     public class FaultException : Exception
     {
         public FaultException(string reason) : base(reason) { }
+
+        protected FaultException(SerializationInfo info, StreamingContext context) : base(info, context) { }
     }
 
+    [Serializable]
     public class EndpointNotFoundException : Exception
     {
         public EndpointNotFoundException(string message) : base(message) { }
+
+        protected EndpointNotFoundException(SerializationInfo info, StreamingContext context) : base(info, context) { }
     }
 
     public class ServiceHost
