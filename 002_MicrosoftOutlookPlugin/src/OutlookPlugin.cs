@@ -6,7 +6,6 @@ using System.ServiceModel;
 
 using MyPhonePlugins;
 using CRMPluginUtils;
-using System.ServiceModel.Description;
 using MicrosoftOutlookServiceProvider;
 using System.Xml.Serialization;
 using System.IO;
