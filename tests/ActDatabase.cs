@@ -6,7 +6,8 @@ using System.Xml.Linq;
 namespace Tests
 {
     /// <summary>
-    /// A small database file for the Act! stand-in: one contact and one company.
+    /// A small database file for the Act! stand-in: one contact and one company, whose fax has the
+    /// contact's business number.
     /// </summary>
     static class ActDatabase
     {
@@ -18,7 +19,7 @@ namespace Tests
         {
             new XElement("Database",
                 new XElement("Contact", new XAttribute("ID", Contact), new XAttribute("MOBILE_PHONE", "00447700900123"), new XAttribute("BUSINESS_PHONE", "0201234567")),
-                new XElement("Company", new XAttribute("ID", Company), new XAttribute("BUSINESS_PHONE", "0209876543"))).Save(Path);
+                new XElement("Company", new XAttribute("ID", Company), new XAttribute("BUSINESS_PHONE", "0209876543"), new XAttribute("FAX_PHONE", "0201234567"))).Save(Path);
             return Path;
         }
 

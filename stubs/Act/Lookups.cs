@@ -8,7 +8,7 @@ using Act.Shared.Collections;
 
 namespace Act.Framework.Lookups
 {
-    public enum LogicalOperator { FIRST, AND, OR }
+    public enum LogicalOperator { FIRST, OR }
 
     public enum OperatorEnum { ENDS_WITH }
 
@@ -54,7 +54,7 @@ namespace Act.Framework.Lookups
 
         /// <summary>
         /// Whether the record meets the criteria, each joined to the next one by its operator: OR
-        /// means either, AND means both. The last one's operator joins nothing.
+        /// means either, any other means both. The last one's operator joins nothing.
         /// </summary>
         internal static bool AreMetBy(Criteria[] criteria, XElement record)
         {

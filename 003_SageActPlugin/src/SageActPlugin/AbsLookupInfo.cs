@@ -44,10 +44,10 @@ namespace SageActPlugin
 
             var criteriaList = new List<Criteria>(criteriaColumnList.Count);
             var operatorEnum = OperatorEnum.ENDS_WITH;
-            // Every column but the last is joined with AND, and each compares the same trailing
-            // digits with ENDS_WITH.
-            for (int i = 0; i < criteriaColumnList.Count - 1; i++) criteriaList.Add(new Criteria(LogicalOperator.AND, 0, 0, criteriaColumnList[i], operatorEnum, match));
-            // The last column goes in as FIRST, the one criterion that opens the query. An empty
+            // Every column but the last is joined to the next with OR, so a match in any of them
+            // finds the record, and each compares the same trailing digits with ENDS_WITH.
+            for (int i = 0; i < criteriaColumnList.Count - 1; i++) criteriaList.Add(new Criteria(LogicalOperator.OR, 0, 0, criteriaColumnList[i], operatorEnum, match));
+            // The last column goes in as FIRST, as it has no next criterion to join. An empty
             // column list would make this index -1 and throw.
             criteriaList.Add(new Criteria(LogicalOperator.FIRST, 0, 0, criteriaColumnList[criteriaColumnList.Count - 1], operatorEnum, match));
 

@@ -50,8 +50,8 @@ namespace SageActPlugin {
             this.setFieldValue(this.actFramework, newContact, "TBL_CONTACT.BUSINESS_PHONE", contactNumber);
             newContact.Update();
 
-            this.showContactRecordInSageAct(ContactTypes.Person, newContact.ID.ToString());
-            return new ContactInfo(newContact.ID.ToString(), contactNumber, ContactTypes.Person);
+            this.showContactRecordInSageAct(ContactTypes.Contact, newContact.ID.ToString());
+            return new ContactInfo(newContact.ID.ToString(), contactNumber, ContactTypes.Contact);
         }
 
         public SageActSession() {
@@ -125,7 +125,7 @@ namespace SageActPlugin {
 
             // Histories are written only for person records; a company match is logged to
             // SageAct.log and the call is dropped without an error.
-            if (contactInformation.Type == ContactTypes.Person) {
+            if (contactInformation.Type == ContactTypes.Contact) {
                 // The finder returns the id as a string, so it is parsed back to a Guid here; an
                 // id that is not a valid Guid throws a FormatException.
                 ContactList matchingContacts = this.actFramework.Contacts.GetContactsByID(null, new Guid[] { new Guid(contactInformation.Id) });
