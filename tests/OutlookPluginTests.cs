@@ -73,6 +73,10 @@ namespace Tests
             RegistryKey addinKey = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Office\Outlook\Addins\SOLLAVEX.MicrosoftOutlookAddin");
             Assert.Equal(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BRIVOLIAOutlookAddin", "BRIVOLIAOutlookAddin.vsto") + "|vstolocal", addinKey.GetValue("Manifest"));
             Assert.Equal(3, addinKey.GetValue("LoadBehavior"));
+
+            Settings.DeleteLog("MicrosoftOutlookPlugin.log");
+            phone.SetStatus(MyPhoneStatus.LoggedOut);
+            Assert.Contains("Phone status changed: LoggedOut", Settings.ReadLog("MicrosoftOutlookPlugin.log"));
         }
 
         [Fact]

@@ -44,7 +44,7 @@ namespace Host
                 foreach (MethodInfo loader in type.GetMethods(BindingFlags.Public | BindingFlags.Static).Where(m => m.IsDefined(typeof(CRMPluginInitializerAttribute), false)))
                     loader.Invoke(null, new object[] { phone });
 
-            Console.WriteLine("Commands: ring NUMBER, answer ID, hangup ID, dial NUMBER, settings, quit");
+            Console.WriteLine("Commands: ring NUMBER, answer ID, hangup ID, dial NUMBER, status STATUS, settings, quit");
             string line;
             while ((line = Console.ReadLine()) != null)
             {
@@ -55,6 +55,7 @@ namespace Host
                     case "answer": phone.Answer(int.Parse(words[1])); break;
                     case "hangup": phone.HangUp(int.Parse(words[1])); break;
                     case "dial": addin.RequestCall(words[1]); break;
+                    case "status": phone.SetStatus((MyPhoneStatus)Enum.Parse(typeof(MyPhoneStatus), words[1])); break;
                     case "settings":
                         foreach (Type type in types.Where(t => t.IsSubclassOf(typeof(PluginConfigurationControl))))
                             showSettings((PluginConfigurationControl)Activator.CreateInstance(type));

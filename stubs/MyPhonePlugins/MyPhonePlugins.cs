@@ -40,8 +40,8 @@ namespace MyPhonePlugins
     }
 
     /// <summary>
-    /// A plain phone: each step of a call raises OnCallStatusChanged with the call's status and is
-    /// written to the console.
+    /// A plain phone: each step of a call raises OnCallStatusChanged with the call's status, a change
+    /// of the phone's own status raises OnMyPhoneStatusChanged, and each is written to the console.
     /// </summary>
     public class MyPhone : IMyPhoneCallHandler
     {
@@ -75,6 +75,15 @@ namespace MyPhonePlugins
             CallStatus call = calls[callId];
             calls.Remove(callId);
             changeState(call, CallState.Ended);
+        }
+
+        /// <summary>
+        /// The phone's own status changes, as when its user logs out.
+        /// </summary>
+        public void SetStatus(MyPhoneStatus status)
+        {
+            Console.WriteLine("Phone: status " + status);
+            OnMyPhoneStatusChanged?.Invoke(this, status);
         }
 
         private CallStatus startCall(string number, bool incoming, CallState state)
