@@ -238,13 +238,14 @@ namespace MicrosoftOutlookPlugin
                 }
                 // Only FaultException is caught and wrapped. Connection failures such as a missing
                 // pipe endpoint propagate as their own exception types.
+                IOutlookServiceProvider serviceProvider = null;
                 try
                 {
                     if (GeneralConfiguration.IsDebugEnabled)
                     {
                         LogHelper.Log(Environment.SpecialFolder.ApplicationData, "MicrosoftOutlookPlugin.log", "Getting Service Provider");
                     }
-                    IOutlookServiceProvider serviceProvider = OutlookHelper.GetServiceProvider();
+                    serviceProvider = OutlookHelper.GetServiceProvider();
                     if (GeneralConfiguration.IsDebugEnabled)
                     {
                         LogHelper.Log(Environment.SpecialFolder.ApplicationData, "MicrosoftOutlookPlugin.log", "Invoking add-in method via RPC");
@@ -252,6 +253,7 @@ namespace MicrosoftOutlookPlugin
                     // The remote call runs inside the lock, so show-contact and store-call
                     // requests are sent one at a time.
                     serviceProvider.ShowContactRecord(contactNumber, createIfNotFound);
+                    ((ICommunicationObject)serviceProvider).Close();
                     if (GeneralConfiguration.IsDebugEnabled)
                     {
                         LogHelper.Log(Environment.SpecialFolder.ApplicationData, "MicrosoftOutlookPlugin.log", "RPC method invocation complete");
@@ -267,6 +269,11 @@ namespace MicrosoftOutlookPlugin
                         LogHelper.Log(Environment.SpecialFolder.ApplicationData, "MicrosoftOutlookPlugin.log", "RPC method invocation error - FaultException: " + ErrorHelper.GetErrorDescription(faultException));
                     }
                     throw new ApplicationException("Error connecting to Microsoft Outlook.", faultException);
+                }
+                finally
+                {
+                    // The channel is released, whether or not the call worked.
+                    ((ICommunicationObject)serviceProvider)?.Abort();
                 }
             }
         }

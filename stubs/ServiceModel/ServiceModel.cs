@@ -4,6 +4,7 @@
 // its service at its address, and a channel calls a new service instance for every call.
 using System.Collections.Generic;
 using System.Reflection;
+using System.Runtime.Remoting;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Serialization;
 using System.Runtime.Remoting.Proxies;
@@ -62,6 +63,13 @@ namespace System.ServiceModel
         public EndpointNotFoundException(string message) : base(message) { }
 
         protected EndpointNotFoundException(SerializationInfo info, StreamingContext context) : base(info, context) { }
+    }
+
+    public interface ICommunicationObject
+    {
+        void Abort();
+
+        void Close();
     }
 
     public class ServiceHost
@@ -142,7 +150,7 @@ namespace System.ServiceModel
         /// <summary>
         /// Hands each call on to a new instance of the service open at the address.
         /// </summary>
-        private class ChannelProxy : RealProxy
+        private class ChannelProxy : RealProxy, IRemotingTypeInfo
         {
             private readonly string address;
 
@@ -154,6 +162,9 @@ namespace System.ServiceModel
             public override IMessage Invoke(IMessage message)
             {
                 IMethodCallMessage call = (IMethodCallMessage)message;
+                // A channel holds no connection in-process, so Close and Abort have nothing to release.
+                if (call.MethodBase.DeclaringType == typeof(ICommunicationObject))
+                    return new ReturnMessage(null, null, 0, call.LogicalCallContext, call);
                 try
                 {
                     object service = Activator.CreateInstance(ServiceHost.FindServiceType(address));
@@ -168,6 +179,14 @@ namespace System.ServiceModel
                 {
                     return new ReturnMessage(ex, call);
                 }
+            }
+
+            public string TypeName { get; set; }
+
+            // The channel is also its ICommunicationObject, as a WCF channel is.
+            public bool CanCastTo(Type fromType, object o)
+            {
+                return fromType.IsAssignableFrom(typeof(TChannel)) || fromType == typeof(ICommunicationObject);
             }
         }
     }

@@ -29,15 +29,19 @@ namespace SageActPlugin {
                 throw new ApplicationException(LocalizedResourceManager.GetString("SageAct", "SageActSession.Error.SageActIsNotRunning"));
             }
 
+            ISageActServiceProvider channel = this.channelFactory.CreateChannel();
             try {
-                ISageActServiceProvider channel = this.channelFactory.CreateChannel();
                 if (contactType == ContactTypes.Company) {
                     channel.ShowCompanyRecord(contactId);
                 } else {
                     channel.ShowContactRecord(contactId);
                 }
+                ((ICommunicationObject)channel).Close();
             } catch (FaultException) {
                 throw new ApplicationException(LocalizedResourceManager.GetString("SageAct", "SageActSession.Error.SageActIsNotRunning"));
+            } finally {
+                // Each channel is released, whether or not the call worked.
+                ((ICommunicationObject)channel).Abort();
             }
         }
 

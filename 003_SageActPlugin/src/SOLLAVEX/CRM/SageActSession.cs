@@ -91,9 +91,9 @@ namespace SOLLAVEX.CRM
 			{
 				throw new ApplicationException(LocalizedResourceManager.GetString("SageAct Plugin", "SageActSession.Error.SageActIsNotRunning"));
 			}
+			ISageActServiceProvider channel = channelFactory.CreateChannel();
 			try
 			{
-				ISageActServiceProvider channel = channelFactory.CreateChannel();
 				if (contactType == ContactTypes.Company)
 				{
 					channel.ShowCompanyRecord(contactId);
@@ -102,10 +102,16 @@ namespace SOLLAVEX.CRM
 				{
 					channel.ShowContactRecord(contactId);
 				}
+				((ICommunicationObject)channel).Close();
 			}
 			catch (FaultException)
 			{
 				throw new ApplicationException(LocalizedResourceManager.GetString("SageAct Plugin", "SageActSession.Error.SageActIsNotRunning"));
+			}
+			finally
+			{
+				// Each channel is released, whether or not the call worked.
+				((ICommunicationObject)channel).Abort();
 			}
 		}
 		
