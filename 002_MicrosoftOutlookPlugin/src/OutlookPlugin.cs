@@ -38,8 +38,8 @@ namespace MicrosoftOutlookPlugin
         {
             // The 32-bit registry view is used, so on a 64-bit system the phone installation key
             // is looked up under the 32-bit redirected branch.
-            RegistryKey localMachineKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32);
-            RegistryKey phoneInstallationKey = localMachineKey.OpenSubKey(@"SOFTWARE\BRIVOLIA\BRIVOLIAPhone for Windows", false);
+            using RegistryKey localMachineKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32);
+            using RegistryKey phoneInstallationKey = localMachineKey.OpenSubKey(@"SOFTWARE\BRIVOLIA\BRIVOLIAPhone for Windows", false);
             if (phoneInstallationKey == null)
                 throw new ApplicationException("BRIVOLIAPhone for Windows could not be detected.");
             // If the Path value is missing, installPath is null and Path.Combine below throws.
@@ -47,17 +47,17 @@ namespace MicrosoftOutlookPlugin
 
             LogHelper.Log(Environment.SpecialFolder.ApplicationData, "MicrosoftOutlookPlugin.log", "Creating Outlook add-in registry entries...");
 
-            RegistryKey currentUserKey = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Registry32);
+            using RegistryKey currentUserKey = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Registry32);
             // CreateSubKey opens the key if it exists, so repeated loads rewrite the same values
             // instead of failing.
-            RegistryKey softwareKey = currentUserKey.CreateSubKey("Software", RegistryKeyPermissionCheck.ReadWriteSubTree);
-            RegistryKey microsoftKey = softwareKey.CreateSubKey("Microsoft");
-            RegistryKey officeKey = microsoftKey.CreateSubKey("Office");
-            RegistryKey outlookKey = officeKey.CreateSubKey("Outlook");
-            RegistryKey addinsKey = outlookKey.CreateSubKey("Addins");
+            using RegistryKey softwareKey = currentUserKey.CreateSubKey("Software", RegistryKeyPermissionCheck.ReadWriteSubTree);
+            using RegistryKey microsoftKey = softwareKey.CreateSubKey("Microsoft");
+            using RegistryKey officeKey = microsoftKey.CreateSubKey("Office");
+            using RegistryKey outlookKey = officeKey.CreateSubKey("Outlook");
+            using RegistryKey addinsKey = outlookKey.CreateSubKey("Addins");
             // The entry goes under the current user, so it registers the add-in only for the user
             // running this process.
-            RegistryKey addinRegistryKey = addinsKey.CreateSubKey("SOLLAVEX.MicrosoftOutlookAddin");
+            using RegistryKey addinRegistryKey = addinsKey.CreateSubKey("SOLLAVEX.MicrosoftOutlookAddin");
 
             addinRegistryKey.SetValue("Description", "Allows looking for contact information in Contact folders, and launch calls to contacts using BRIVOLIA with a simple click");
             addinRegistryKey.SetValue("FriendlyName", "BRIVOLIA Outlook Add-in");
@@ -168,6 +168,10 @@ namespace MicrosoftOutlookPlugin
             //		   the methods requests to this CRM Plug-in, and when responses are available on the plug-in
             //         the CRM Plug-in will use the client's methods to return such responses back to the Add-in.
             //See the documentation of the method registerOutlookAddin for more information.
+            // Registration runs first, so a missing phone installation key throws before any
+            // handler is hooked or the host is opened.
+            registerOutlookAddin();
+
             callHandler.OnCallStatusChanged += new CallInfoHandler(callHandler_OnCallStatusChanged);
             // Both events are hooked before the service host opens, so status changes raised
             // during the rest of construction already reach the base class.
@@ -191,16 +195,12 @@ namespace MicrosoftOutlookPlugin
             serviceHost = new ServiceHost(typeof(OutboundCallRequestServiceProvider), outboundCallRequestAddress);
             serviceHost.AddServiceEndpoint(typeof(IOutboundCallRequestServiceProvider), outboundCallRequestBinding, outboundCallRequestAddress);
             // Open throws if another process already listens on this pipe name. When that happens,
-            // IsRunning is not set and the add-in is not registered.
+            // IsRunning is not set.
             serviceHost.Open();
             // The plug-in writes its running flag under the "Microsoft Outlook Plugin" section.
             // The checks before each remote call read the separate "Microsoft Outlook Add-in"
             // section.
             configurationManager.SetValue("Microsoft Outlook Plugin", "IsRunning", "True");
-
-            // Registration runs last, so a missing phone installation key throws only after the
-            // host is already open.
-            registerOutlookAddin();
         }
 
         ~OutlookPlugin()
