@@ -30,10 +30,10 @@ namespace ElmeLio
 
                 // The 32-bit registry view is opened explicitly, so the phone's key is read from
                 // the same place whether the host process is 32- or 64-bit.
-                RegistryKey registryKey = RegistryKey.OpenBaseKey(
+                using RegistryKey registryKey = RegistryKey.OpenBaseKey(
                     RegistryHive.LocalMachine,  RegistryView.Registry32);
 
-                RegistryKey subKey =
+                using RegistryKey subKey =
                     registryKey.OpenSubKey(@"SOFTWARE\BRIVOLIA\BRIVOLIAPhone for Windows");
 
                 // Without the phone install there is no path for localized resources, so setup
@@ -60,7 +60,7 @@ namespace ElmeLio
                     netNamedPipeBinding, uri);
 
                 // Only after Open succeeds is the running flag set to "True"; any failure leaves
-                // it unchanged and shows a message instead.
+                // it unchanged, aborts and drops the host, and shows a message instead.
                 serviceHost.Open();
 
                 configurationManager.SetValue("SageAct Plug-in",
@@ -68,6 +68,12 @@ namespace ElmeLio
             }
             catch (Exception ex)
             {
+                if (serviceHost != null)
+                {
+                    serviceHost.Abort();
+                    serviceHost = null;
+                }
+
                 MessageBox.Show("Error loading plug-in for BRIVOLIA Phone System:\n\n" +
                     ex.ToString(), "BRIVOLIA Act! Plug-in",
                     MessageBoxButtons.OK, MessageBoxIcon.Error);

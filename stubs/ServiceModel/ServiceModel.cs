@@ -82,6 +82,7 @@ namespace System.ServiceModel
         private readonly Type serviceType;
         private readonly List<string> addresses = new List<string>();
         private bool isOpen;
+        private bool isFaulted;
 
         public ServiceHost(Type serviceType, Uri baseAddress)
         {
@@ -100,7 +101,11 @@ namespace System.ServiceModel
                 foreach (string address in addresses)
                 {
                     if (openAddresses.ContainsKey(address))
+                    {
+                        // As in WCF, a host that fails to open is faulted, and only Abort ends it.
+                        isFaulted = true;
                         throw new InvalidOperationException("The pipe name " + address + " is already in use.");
+                    }
                 }
                 foreach (string address in addresses)
                     openAddresses.Add(address, serviceType);
@@ -110,6 +115,8 @@ namespace System.ServiceModel
 
         public void Close()
         {
+            if (isFaulted)
+                throw new InvalidOperationException("The host cannot be closed, because it is in the Faulted state.");
             lock (openAddresses)
             {
                 if (isOpen)
@@ -119,6 +126,12 @@ namespace System.ServiceModel
                     isOpen = false;
                 }
             }
+        }
+
+        public void Abort()
+        {
+            isFaulted = false;
+            Close();
         }
 
         internal static Type FindServiceType(string address)
