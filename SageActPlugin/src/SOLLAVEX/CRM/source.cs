@@ -91,17 +91,17 @@ namespace SOLLAVEX.CRM
         {
             // LookupCompaniesReplace replaces the current company lookup with these criteria
             // instead of adding to it.
-            CompanyLookup M = actFramework.Lookups.LookupCompaniesReplace(criteriaList.ToArray());
+            CompanyLookup companyLookup = actFramework.Lookups.LookupCompaniesReplace(criteriaList.ToArray());
 
-            CompanyList C = M.GetCompanies(null);
+            CompanyList companyList = companyLookup.GetCompanies(null);
 
             // When several companies match, only the first is returned; which one comes first
             // depends on the order of the returned list.
-            if (C.Count > 0)
+            if (companyList.Count > 0)
             {
-                Company C1 = C[0];
+                Company company = companyList[0];
 
-                return new ContactInfo(C1.ID.ToString(), contactNumber, ContactTypes.Company);
+                return new ContactInfo(company.ID.ToString(), contactNumber, ContactTypes.Company);
             }
 
             return null;
@@ -153,7 +153,7 @@ namespace SOLLAVEX.CRM
 
         private string contactNumber = string.Empty;
 
-        #region Consturctors
+        #region Constructors
 
         public ContactFinder(ActFramework actFramework, string contactNumber)
         {
@@ -212,15 +212,15 @@ namespace SOLLAVEX.CRM
         /// </summary>
         protected override ContactInfo lookup(ActFramework actFramework, List<Criteria> criteriaList)
         {
-            ContactLookup M = actFramework.Lookups.LookupContactsReplace(criteriaList.ToArray(), true, true);
+            ContactLookup contactLookup = actFramework.Lookups.LookupContactsReplace(criteriaList.ToArray(), true, true);
 
-            ContactList C = M.GetContacts(null);
+            ContactList contactList = contactLookup.GetContacts(null);
 
-            if (C.Count > 0)
+            if (contactList.Count > 0)
             {
-                Contact C1 = C[0];
+                Contact contact = contactList[0];
 
-                return new ContactInfo(C1.ID.ToString(), contactNumber, ContactTypes.Contact);
+                return new ContactInfo(contact.ID.ToString(), contactNumber, ContactTypes.Contact);
             }
 
             return null;
