@@ -62,7 +62,7 @@ namespace MicrosoftOutlookPlugin
             addinRegistryKey.SetValue("Description", "Allows looking for contact information in Contact folders, and launch calls to contacts using BRIVOLIA with a simple click");
             addinRegistryKey.SetValue("FriendlyName", "BRIVOLIA Outlook Add-in");
             // The value 3 is written as a DWORD, since Outlook reads LoadBehavior as a number.
-            addinRegistryKey.SetValue("LoadBehavior", (int)3, RegistryValueKind.DWord);
+            addinRegistryKey.SetValue("LoadBehavior", 3, RegistryValueKind.DWord);
             // The "|vstolocal" suffix tells the Office runtime to load the manifest from this
             // local path.
             addinRegistryKey.SetValue("Manifest", Path.Combine(installPath, "BRIVOLIAOutlookAddin", "BRIVOLIAOutlookAddin.vsto") + "|vstolocal");

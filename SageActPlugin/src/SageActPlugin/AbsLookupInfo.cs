@@ -26,11 +26,11 @@ namespace SageActPlugin
         {
             this.contactNumber = contactNumber;
 
-            int maxCompareLenth = GeneralConfiguration.MaxCompareLength;
+            int maxCompareLength = GeneralConfiguration.MaxCompareLength;
             // Keeps only the last MaxCompareLength digits so that stored numbers with a different
             // prefix still match; for example, with a limit of 9, "0044201234567" becomes
             // "201234567". Shorter numbers are used whole.
-            match = contactNumber.Length > maxCompareLenth ? contactNumber.Substring(contactNumber.Length - maxCompareLenth) : contactNumber;
+            match = contactNumber.Length > maxCompareLength ? contactNumber.Substring(contactNumber.Length - maxCompareLength) : contactNumber;
         }
 
         /// <summary>

@@ -48,7 +48,7 @@ namespace SageActPlugin {
         private ContactInfo createNewContactRecord(string contactNumber) {
             // The first Update saves the empty record so it exists before its phone field is set
             // and saved by the second Update.
-            Act.Framework.Contacts.Contact newContact = this.actFramework.Contacts.CreateContact();
+            Contact newContact = this.actFramework.Contacts.CreateContact();
             newContact.Update();
 
             this.setFieldValue(this.actFramework, newContact, "TBL_CONTACT.BUSINESS_PHONE", contactNumber);
@@ -148,7 +148,7 @@ namespace SageActPlugin {
                     );
                 }
             } else {
-                LogHelper.Log(System.Environment.SpecialFolder.ApplicationData, "SageAct.log", "Call history for company can't be inserted (only contacts), ignoring insertion...");
+                LogHelper.Log(Environment.SpecialFolder.ApplicationData, "SageAct.log", "Call history for company can't be inserted (only contacts), ignoring insertion...");
             }
         }
     }
